@@ -1,0 +1,10 @@
+public interface IEnemyState
+{
+    void UpdateState();
+
+    void ToPatrolState();
+
+    void ToAlertState();
+
+    void ToAttackState();
+}
