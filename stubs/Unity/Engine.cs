@@ -166,7 +166,7 @@ namespace UnityEngine
     /// <summary>The frame loop that Unity runs, driven by the host.</summary>
     public static class Engine
     {
-        public const float FrameTime = 1f / 60;
+        const float FrameTime = 1f / 60;
         public static readonly List<GameObject> objects = new();
         internal static readonly List<GameObject> doomed = new();
         internal static readonly List<Routine> routines = new();

@@ -65,7 +65,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
         public float distance;
 
         public Transform transform => collider.transform;
@@ -85,7 +84,7 @@ namespace UnityEngine
                 float distance = -along - MathF.Sqrt(along * along - outside);
                 if (outside < 0 || !(distance >= 0) || distance > maxDistance || hitInfo.collider && distance >= hitInfo.distance)
                     continue;
-                hitInfo = new RaycastHit { collider = sphere, point = origin + d * distance, distance = distance };
+                hitInfo = new RaycastHit { collider = sphere, distance = distance };
             }
             return hitInfo.collider;
         }

@@ -26,10 +26,9 @@ namespace UnityEngine
 {
     public class Sprite
     {
-        public Texture2D texture;
         public Rect rect;
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect };
     }
 
     /// <summary>Its size is read from the PNG header.</summary>
