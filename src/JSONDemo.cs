@@ -73,6 +73,9 @@ public class JSONDemo : MonoBehaviour {
         string url = "http://www.talleno.com/sandbox/mobileapps/apps/getCategory/?id=1024";
         WWW www = new WWW(url);
         yield return www;
+        // A failed request ends the load; enabling the tile again retries it.
+        if (www.error != null)
+            yield break;
         // The response is treated as a bracketed list: the first and last characters are dropped,
         // and the text is split on closing braces. Each object must contain no nested braces.
         string x = www.text.Substring(1, www.text.Length-2);

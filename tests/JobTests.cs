@@ -215,6 +215,16 @@ public class JobTests
         Assert.Equal("12", tile.data.id);
         tile.ButtonClick();
         Assert.Single(log.ToString().Split('\n'), l => l.StartsWith("Application.OpenURL"));
+
+        var online = WWW.client;
+        WWW.client = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { Proxy = new System.Net.WebProxy("http://127.0.0.1:9") });
+        tile.Close();
+        tile.flag = false;
+        tile.gameObject.SetActive(true);
+        Engine.Run(0.1f);
+        WWW.client = online;
+        Assert.False(tile.flag);
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]

@@ -46,7 +46,7 @@ namespace UnityEngine
     /// <summary>The download is done when the constructor returns; a coroutine yielding it goes on the next frame.</summary>
     public class WWW
     {
-        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        public static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly byte[] bytes = Array.Empty<byte>();
         public readonly string error;
 
