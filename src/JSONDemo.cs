@@ -78,22 +78,19 @@ public class JSONDemo : MonoBehaviour {
             yield break;
         // The response is treated as a bracketed list: the first and last characters are dropped,
         // and the text is split on closing braces. Each object must contain no nested braces.
-        string x = www.text.Substring(1, www.text.Length-2);
-        string[] y = x.Split('}');
-        y[0] = y[0] + '}';
-        for (int i = 1; i < y.Length-1; i++)
+        string[] entries = www.text.Substring(1, www.text.Length-2).Split('}');
+        entries[0] = entries[0] + '}';
+        for (int i = 1; i < entries.Length-1; i++)
         {
             // After a split, each later piece begins with the comma separator. That comma is
             // removed and the brace lost to the split is put back.
-            y[i] = y[i].Substring(1);
-            y[i] = y[i] + '}';
+            entries[i] = entries[i].Substring(1);
+            entries[i] = entries[i] + '}';
         }
         // num must be a valid index into the split pieces. The final piece is not rebuilt, so it
         // cannot be parsed as an object.
-        string z = y[num];
-        data = JsonUtility.FromJson<JsonData>(z);
-        string m = data.app_img;
-        www = new WWW(m);
+        data = JsonUtility.FromJson<JsonData>(entries[num]);
+        www = new WWW(data.app_img);
         yield return www;
         // If the image fails to load, the sprite stays hidden, but the child and flag are still
         // set below.
