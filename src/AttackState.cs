@@ -45,16 +45,16 @@ public class AttackState : IEnemyState
         if (enemy.chaseTarget)
         {
             RaycastHit hit;
-            Vector3 chasetarget = ((enemy.chaseTarget.position + enemy.offset) - enemy.eye1.transform.position);
-            Vector3 chasetarget2 = ((enemy.chaseTarget.position + enemy.offset) - enemy.eye2.transform.position);
-            Debug.DrawRay(enemy.eye1.transform.position, chasetarget * enemy.sightRange, Color.red);
-            Debug.DrawRay(enemy.eye2.transform.position, chasetarget2 * enemy.sightRange, Color.red);
+            Vector3 eye1ToTarget = ((enemy.chaseTarget.position + enemy.offset) - enemy.eye1.transform.position);
+            Vector3 eye2ToTarget = ((enemy.chaseTarget.position + enemy.offset) - enemy.eye2.transform.position);
+            Debug.DrawRay(enemy.eye1.transform.position, eye1ToTarget * enemy.sightRange, Color.red);
+            Debug.DrawRay(enemy.eye2.transform.position, eye2ToTarget * enemy.sightRange, Color.red);
 
 
             // Only a hit on a non-player collider sends the enemy back to alert. If both rays
             // miss, nothing changes.
-            if (Physics.Raycast(enemy.eye1.transform.position, chasetarget, out hit, enemy.sightRange) ||
-                Physics.Raycast(enemy.eye2.transform.position, chasetarget2, out hit, enemy.sightRange))
+            if (Physics.Raycast(enemy.eye1.transform.position, eye1ToTarget, out hit, enemy.sightRange) ||
+                Physics.Raycast(enemy.eye2.transform.position, eye2ToTarget, out hit, enemy.sightRange))
             {
                 if (hit.collider.CompareTag("Player"))
                 {
@@ -94,7 +94,7 @@ public class AttackState : IEnemyState
                 // Integer Random.Range excludes the max, so rolls run 0..98 and ShootRate 0.3
                 // passes 30 of 99. The roll repeats every frame, gated by ShootDelay seconds since
                 // the last shot.
-                if ((Random.Range(0, 99) < ((100) * enemy.ShootRate)) && (Time.time > enemy.shoottemp + enemy.ShootDelay))
+                if ((Random.Range(0, 99) < (100 * enemy.ShootRate)) && (Time.time > enemy.lastShotTime + enemy.ShootDelay))
                 {
                     enemy.animator.SetTrigger("Shoot");
                     // Dividing by 100 turns a ShootSpread of 50 into at most ±0.5 units per axis.
@@ -116,13 +116,13 @@ public class AttackState : IEnemyState
                     }
 
                     // Without a MuzzlePoint, shots start one unit above the enemy's position.
-                    Vector3 origin2 = enemy.transform.position + Vector3.up;
+                    Vector3 origin = enemy.transform.position + Vector3.up;
                     if (enemy.MuzzlePoint)
                     {
-                        origin2 = enemy.MuzzlePoint.transform.position;
+                        origin = enemy.MuzzlePoint.transform.position;
                     }
-                    enemy.ShootTarget(origin2, target_direction.normalized, distancetotarget);
-                    enemy.shoottemp = Time.time;
+                    enemy.ShootTarget(origin, target_direction.normalized, distancetotarget);
+                    enemy.lastShotTime = Time.time;
                 }
             }
         }

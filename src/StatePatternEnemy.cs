@@ -15,7 +15,7 @@ public class StatePatternEnemy : MonoBehaviour
     public float ShootRate = 0.3f;
     public float ShootDelay = 1f;
     public float ShootSpread = 50f;
-    public float shoottemp;
+    public float lastShotTime;
     public NavMeshAgent navMeshAgent;
     public Animator animator;
 
