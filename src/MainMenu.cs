@@ -277,11 +277,11 @@ public class MainMenu : MonoBehaviour
         StartCoroutine(ShowNext(gameObject, weaponSelection));
     }
 
-    IEnumerator ShowNext(GameObject obj1, GameObject obj2)
+    IEnumerator ShowNext(GameObject current, GameObject next)
     {
         yield return new WaitForSeconds(0.2f);
-        obj1.SetActive(false);
-        obj2.SetActive(true);
+        current.SetActive(false);
+        next.SetActive(true);
     }
 
     public void OnClickExit()
@@ -290,7 +290,7 @@ public class MainMenu : MonoBehaviour
         exitPanel.SetActive(true);
         // The panel child is grown back to scale 1. SetSize leaves it at 2 after closing, so each
         // open starts from the same size.
-        LeanTween.scale(exitPanel.transform.GetChild(0).gameObject, new Vector3(1, 1, 1), .2f);
+        LeanTween.scale(exitPanel.transform.GetChild(0).gameObject, Vector3.one, .2f);
     }
 
     public void OnClickRateUs()
@@ -315,7 +315,7 @@ public class MainMenu : MonoBehaviour
 
     public void OnClickNo()
     {
-        LeanTween.scale(exitPanel, new Vector3(0, 0, 0), .2f);
+        LeanTween.scale(exitPanel, Vector3.zero, .2f);
         // This waits past the 0.2s shrink before hiding. The root scale is then reset to 1 and the
         // child to 2 for the next open.
         StartCoroutine(SetSize(exitPanel));
@@ -325,12 +325,12 @@ public class MainMenu : MonoBehaviour
     public void OnClickSetting()
     {
         settingPanel.SetActive(true);
-        LeanTween.scale(settingPanel.transform.GetChild(0).gameObject, new Vector3(1, 1, 1), .2f);
+        LeanTween.scale(settingPanel.transform.GetChild(0).gameObject, Vector3.one, .2f);
     }
 
-    public void OnClickSelectEnv(int i)
+    public void OnClickSelectEnv(int env)
     {
-        PlayerPrefs.SetInt("Env", i);
+        PlayerPrefs.SetInt("Env", env);
         LeanTween.alpha(BlackScreen.GetComponent<RectTransform>(), 0, 0.2f);
         levelSelection.SetActive(true);
         envSelection.SetActive(false);
@@ -364,7 +364,7 @@ public class MainMenu : MonoBehaviour
 
     public void OnClickSettingClose()
     {
-        LeanTween.scale(settingPanel, new Vector3(0, 0, 0), .2f);
+        LeanTween.scale(settingPanel, Vector3.zero, .2f);
         StartCoroutine(SetSize(settingPanel));
     }
 
@@ -372,15 +372,15 @@ public class MainMenu : MonoBehaviour
     {
         yield return new WaitForSeconds(.3f);
         obj.SetActive(false);
-        obj.transform.localScale = new Vector3(1, 1, 1);
+        obj.transform.localScale = Vector3.one;
         obj.transform.GetChild(0).localScale = new Vector3(2, 2, 2);
     }
 
-    public void SetUserConsent(int a)
+    public void SetUserConsent(int consent)
     {
-        PlayerPrefs.SetInt("UserConsent",a);
-        // a of 0 means the user agreed to personalised ads and is passed as true.
-        if(a==0)
+        PlayerPrefs.SetInt("UserConsent",consent);
+        // A consent of 0 means the user agreed to personalised ads and is passed as true.
+        if(consent==0)
         {
             ConsoliAds.Instance.initialize(true);
         }
