@@ -7,7 +7,7 @@ public class LevelSelection : MonoBehaviour
     public GameObject envSelection;
     public GameObject loadingPanel;
     public Image progressBar;
-    public UnityEngine.UI.Button[] levelButtons;
+    public Button[] levelButtons;
     int env;
 
     private void OnEnable()
