@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine, which is not rebuilt here: objects, components, transforms and the
+// Stand-in of the Unity engine, which is not rebuilt: objects, components, transforms and the
 // frame loop, with only the members that the scripts and the host call. The host drives the loop
 // through Engine.
 using System;
